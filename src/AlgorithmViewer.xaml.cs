@@ -152,6 +152,7 @@ namespace paravili.Ui
                 this.StatisticsValues_CollectionChanged;
 
             // The worker starts with no source. Until one is selected it idles in 50 ms steps.
+            this.m_source = null;
             this.m_workerThread = this.CreateWorkerThread(this.m_rootStep);
 
             this.m_workerThread.Start();

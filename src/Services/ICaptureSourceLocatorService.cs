@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace paravili.Services
+{
+    public interface ICaptureSourceLocatorService
+    {
+        IEnumerable<ICaptureSource> GetAvailableSources();
+    }
+}
