@@ -300,9 +300,10 @@ namespace paravili.Ui
                 (captureSource as IDisposableCaptureSource).DoInit();
             }
 
-            // The worker is aborted, not joined, so a frame in progress can stop partway. A reset
-            // follows before the source changes.
+            // The worker is aborted and joined, so a frame in progress can stop partway, but it has
+            // ended before the reset and the source change that follow.
             this.m_workerThread.Abort();
+            this.m_workerThread.Join();
 
             var oldSource = this.m_source;
 
@@ -406,21 +407,6 @@ namespace paravili.Ui
 
         private void m_saveConfiguration_Click(object sender, RoutedEventArgs e)
         {
-            // Processing stops and the source is released before saving, because Init below
-            // rebuilds everything.
-            this.m_workerThread.Abort();
-            var oldSource = this.m_source;
-
-            this.m_serviceLocator.GetRegisteredService<IResetHandlerService>().DoReset();
-            
-            if (oldSource != null)
-            {
-                if (oldSource is IDisposableCaptureSource)
-                {
-                    (oldSource as IDisposableCaptureSource).DoCleanUp();
-                }
-            }
-
             var dlg = new SaveFileDialog();
             dlg.FileName = "Algorithm";
             dlg.DefaultExt = ".xaml";
@@ -432,6 +418,22 @@ namespace paravili.Ui
             // Process save file dialog box results
             if (result == true)
             {
+                // Processing stops and the source is released before saving, because Init below
+                // rebuilds everything.
+                this.m_workerThread.Abort();
+                this.m_workerThread.Join();
+                var oldSource = this.m_source;
+
+                this.m_serviceLocator.GetRegisteredService<IResetHandlerService>().DoReset();
+
+                if (oldSource != null)
+                {
+                    if (oldSource is IDisposableCaptureSource)
+                    {
+                        (oldSource as IDisposableCaptureSource).DoCleanUp();
+                    }
+                }
+
                 // Save document
                 var filepath = dlg.FileName;
 
@@ -582,6 +584,7 @@ namespace paravili.Ui
                 // Processing stops and the old source is released before the new configuration is
                 // loaded.
                 this.m_workerThread.Abort();
+                this.m_workerThread.Join();
                 var oldSource = this.m_source;
 
                 this.m_serviceLocator.GetRegisteredService<IResetHandlerService>().DoReset();

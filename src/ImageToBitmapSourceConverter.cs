@@ -23,11 +23,10 @@ namespace paravili.Ui
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // A value that is not an IImage becomes null here, and ToBitmapSource then fails on
-            // image.Bitmap.
+            // A value that is not an IImage becomes null here, and then no image is shown.
             var image = value as Emgu.CV.IImage;
 
-            return ToBitmapSource(image);
+            return image == null ? null : ToBitmapSource(image);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
