@@ -106,7 +106,7 @@ namespace paravili.Ui
             var loader = new WpfProfileLoadRequestHandler();
             loader.ProcessRequest(new WpfBasedProfileLoadRequest(profileId, configurationFile), this.m_serviceLocator);
 
-            this.m_servicesByConfiguration = this.m_serviceLocator.GetAllRegisteredServices<object>().Where(c => !manualServices.Contains(c)).Select(x => x).ToList();
+            this.m_servicesByConfiguration = this.m_serviceLocator.GetAllRegisteredServices<object>().Where(c => !manualServices.Contains(c)).ToList();
 
             Directory.SetCurrentDirectory(this.m_rootPath);
 
@@ -208,7 +208,7 @@ namespace paravili.Ui
             {
                 while (this.m_isRunning)
                 {
-                    this.Dispatcher.Invoke((ThreadStart)(() =>
+                    this.Dispatcher.Invoke(() =>
                     {
                         // The checkbox can only be read on the UI thread. While it is unchecked,
                         // every pass asks for a frame. While it is checked, a frame runs only
@@ -217,7 +217,7 @@ namespace paravili.Ui
                         {
                             this.m_nextImage = true;
                         }
-                    }));
+                    });
 
                     if (!this.m_nextImage )
                     {
@@ -356,8 +356,7 @@ namespace paravili.Ui
             foreach (DataSeries dataSeries in this.m_series)
             {
             
-                var oldSeries = dataSeries;
-                this.m_chart.Series.Remove(oldSeries);
+                this.m_chart.Series.Remove(dataSeries);
                 this.m_entries = new StatisticValueEntry[0];
                 this.m_series = new DataSeries[0];
             }
@@ -437,8 +436,6 @@ namespace paravili.Ui
                 // Save document
                 var filepath = dlg.FileName;
 
-                ResourceDictionary root = new ResourceDictionary();
-
                 string textContent = string.Empty;
 
                 foreach (var service in this.m_servicesByConfiguration)
@@ -476,9 +473,7 @@ namespace paravili.Ui
                 return content + obj;
             }
 
-            var service = obj;
-
-            Type type = service.GetType();
+            Type type = obj.GetType();
             // The namespace is mapped from the CLR type. The assembly name drops its extension, so
             // "Foo.dll" becomes "Foo".
             content += string.Format(
@@ -487,7 +482,7 @@ namespace paravili.Ui
                 type.Namespace,
                 type.Assembly.ManifestModule.Name.Replace(".dll", string.Empty).Replace(".exe", string.Empty));
             
-            var properties = service.GetType().GetProperties();
+            var properties = type.GetProperties();
 
             foreach (var propertyInfo in properties)
             {
@@ -503,7 +498,7 @@ namespace paravili.Ui
 
                 if (hasAttribute)
                 {
-                    var value = propertyInfo.GetValue(service, null);
+                    var value = propertyInfo.GetValue(obj, null);
 
                     if (value == null)
                     {
